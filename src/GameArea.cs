@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MenuEntryPoint {Splash, MainMenu, Gallery }
+
+/// <summary>
+/// Result of a draw step: still drawing, an area was closed, or the line was touched.
+/// </summary>
+public enum DrawResult { Ok, ClosedArea, TouchedLine }
