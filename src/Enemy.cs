@@ -234,7 +234,7 @@ public class Enemy : MonoBehaviour
                 }
                 else
                 {
-                    if (pointForEnemy != PointType.FreeSpace) Debug.Log("--> Enemy Unexpected Behaviour: " + transform.position + ", cell content = " + pointForEnemy);
+                    if (pointForEnemy != PointType.Empty) Debug.Log("--> Enemy Unexpected Behaviour: " + transform.position + ", cell content = " + pointForEnemy);
                     // for debug only
                     if (SelraVanFSM.appFSM.gameTimer < -100) {
                         mState = InternalState.Laughing;
@@ -259,20 +259,20 @@ public class Enemy : MonoBehaviour
                             moveAngle = GetAngle(crayon.gameObject.transform.position, transform.position);
                             float newDeltaX = baseSpeed * Mathf.Cos(moveAngle * Mathf.Deg2Rad), newDeltaY = baseSpeed * Mathf.Sin(moveAngle * Mathf.Deg2Rad);
                             float tryScaredX = newDeltaX * Time.deltaTime * speedMultiplier, tryScaredY = newDeltaY * Time.deltaTime * speedMultiplier;
-                            if (gameAreaReference.getContentAt( transform.position.x + tryScaredX, transform.position.y + tryScaredY) == PointType.FreeSpace) {
+                            if (gameAreaReference.getContentAt( transform.position.x + tryScaredX, transform.position.y + tryScaredY) == PointType.Empty) {
                                 tryMoveX = tryScaredX;
                                 tryMoveY = tryScaredY;
                                 deltaX = newDeltaX;
                                 deltaY = newDeltaY;
                             } else {
                                  pointForEnemy = gameAreaReference.getContentAt(transform.position.x + tryMoveX, transform.position.y + tryMoveY);
-                                if (pointForEnemy != PointType.FreeSpace) {
+                                if (pointForEnemy != PointType.Empty) {
 
                                     // Each axis is tested on its own and the blocked one is
                                     // negated. A corner flips both, reflecting the move as off a
                                     // grid wall.
                                     PointType reverseXPointForEnemy = gameAreaReference.getContentAt(transform.position.x + tryMoveX, transform.position.y);
-                                    if (reverseXPointForEnemy != PointType.FreeSpace)
+                                    if (reverseXPointForEnemy != PointType.Empty)
                                     {
                                         deltaX = -deltaX;
                                         tryMoveX = -tryMoveX;
@@ -280,7 +280,7 @@ public class Enemy : MonoBehaviour
 											spriteHandler.horizontalFlip = (deltaX > 0);
                                     }
                                     PointType reverseYPointForEnemy = gameAreaReference.getContentAt(transform.position.x, transform.position.y + tryMoveY);
-                                    if (reverseYPointForEnemy != PointType.FreeSpace)
+                                    if (reverseYPointForEnemy != PointType.Empty)
                                     {
                                         deltaY = -deltaY;
                                         tryMoveY = -tryMoveY;
@@ -296,10 +296,10 @@ public class Enemy : MonoBehaviour
                             {
                                 case EnemyBehavior.Simple:
                                     pointForEnemy = gameAreaReference.getContentAt(transform.position.x + tryMoveX, transform.position.y + tryMoveY);
-                                    if (pointForEnemy != PointType.FreeSpace) {
+                                    if (pointForEnemy != PointType.Empty) {
 
                                         PointType reverseXPointForEnemy = gameAreaReference.getContentAt(transform.position.x + tryMoveX, transform.position.y);
-                                        if (reverseXPointForEnemy != PointType.FreeSpace)
+                                        if (reverseXPointForEnemy != PointType.Empty)
                                         {
                                             deltaX = -deltaX;
                                             tryMoveX = -tryMoveX;
@@ -307,7 +307,7 @@ public class Enemy : MonoBehaviour
 												spriteHandler.horizontalFlip = (deltaX > 0);
                                         }
                                         PointType reverseYPointForEnemy = gameAreaReference.getContentAt(transform.position.x, transform.position.y + tryMoveY);
-                                        if (reverseYPointForEnemy != PointType.FreeSpace)
+                                        if (reverseYPointForEnemy != PointType.Empty)
                                         {
                                             deltaY = -deltaY;
                                             tryMoveY = -tryMoveY;
@@ -316,14 +316,14 @@ public class Enemy : MonoBehaviour
                                     break;
                                 case EnemyBehavior.Smart_Bounce:
                                     pointForEnemy = gameAreaReference.getContentAt(transform.position.x + tryMoveX, transform.position.y + tryMoveY);
-                                    if (pointForEnemy != PointType.FreeSpace && !isCollided) {
+                                    if (pointForEnemy != PointType.Empty && !isCollided) {
                                         // Towards the crayon, which is the reverse of the flee
                                         // angle. A blocked step aims at the player instead of
                                         // reflecting, unless that path is blocked too.
                                         moveAngle = GetAngle(transform.position, crayon.gameObject.transform.position);
                                         float newDeltaX = baseSpeed * Mathf.Cos(moveAngle * Mathf.Deg2Rad), newDeltaY = baseSpeed * Mathf.Sin(moveAngle * Mathf.Deg2Rad);
                                         float tryBounceX = newDeltaX * Time.deltaTime * speedMultiplier, tryBounceY = newDeltaY * Time.deltaTime * speedMultiplier;
-                                        if (gameAreaReference.getContentAt(transform.position.x + tryBounceX, transform.position.y + tryBounceY) == PointType.FreeSpace) {
+                                        if (gameAreaReference.getContentAt(transform.position.x + tryBounceX, transform.position.y + tryBounceY) == PointType.Empty) {
                                             tryMoveX = tryBounceX;
                                             tryMoveY = tryBounceY;
                                             deltaX = newDeltaX;
@@ -338,7 +338,7 @@ public class Enemy : MonoBehaviour
                                         moveAngle = GetAngle(transform.position, crayon.gameObject.transform.position);
                                         float newDeltaX = baseSpeed * Mathf.Cos(moveAngle * Mathf.Deg2Rad), newDeltaY = baseSpeed * Mathf.Sin(moveAngle * Mathf.Deg2Rad);
                                         float tryRushX = newDeltaX * Time.deltaTime * speedMultiplier, tryRushY = newDeltaY * Time.deltaTime * speedMultiplier;
-                                        if (gameAreaReference.getContentAt(transform.position.x + tryRushX, transform.position.y + tryRushY) == PointType.FreeSpace) {
+                                        if (gameAreaReference.getContentAt(transform.position.x + tryRushX, transform.position.y + tryRushY) == PointType.Empty) {
                                             tryMoveX = tryRushX;
                                             tryMoveY = tryRushY;
                                             deltaX = newDeltaX;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public enum MenuEntryPoint {Splash, MainMenu, Gallery }
-
 /// <summary>
 /// Result of a draw step: still drawing, an area was closed, or the line was touched.
 /// </summary>

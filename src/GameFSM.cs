@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using AppFSM;
+using static UnityEngine.Object;
 
 
 /// <summary>

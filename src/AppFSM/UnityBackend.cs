@@ -4,11 +4,6 @@ public delegate void ForgeActionDelegate();
 
 namespace AppFSM
 {
-	/// <summary>
-	/// How a state transition treats the current state.
-	/// </summary>
-	public enum TransitionType { RETURN, CALL, TAILCALL }
-
 	public enum ButtonId	{ Unknown, ButtonA, ButtonB, ButtonC, ButtonD, ButtonE, ButtonF }
 	/// <summary>
 	/// Input phases, with Unpressed as the default value.
