@@ -60,6 +60,7 @@ static class Program
                 Print("Unknown command: " + line);
             }
         }
+        EngineHost.Quit();
         Print(null);
     }
 

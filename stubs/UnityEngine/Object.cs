@@ -79,6 +79,11 @@ namespace UnityEngine
             return null;
         }
 
+        public T[] GetComponents<T>() where T : Component
+        {
+            return components.FindAll(c => c is T && c).ConvertAll(c => (T)c).ToArray();
+        }
+
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)

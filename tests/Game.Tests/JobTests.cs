@@ -19,4 +19,197 @@ public class JobTests
             Assert.Equal("MainMenu", w.Current);
         }
     }
+
+    [Fact]
+    public void MainMenuButtonsLeadToOptionsExtrasUnlockAndTheFirstGamesHowToPlay()
+    {
+        using (World w = new World())
+        {
+            w.Start().Tap();
+            w.Tap("OptionsButton");
+            Assert.Equal("OptionsMenu", w.Current);
+            w.Tap("BackButton");
+            w.Tap("ExtrasButton");
+            Assert.Equal("ExtrasViewMenu", w.Current);
+            w.Tap("BackButton");
+            w.Tap("UnlockLevelsButton");
+            Assert.Equal("MenuUnlock", w.Current);
+            w.Tap("ExitButton");
+            Assert.Equal("MainMenu", w.Current);
+            w.Tap("PlayButton");
+            Assert.Equal("HowToPlayFirstTimeMenu", w.Current);
+        }
+    }
+
+    [Fact]
+    public void FirstTimeHowToPlayTurnsFourPagesAndNextOnTheLastStartsTheGame()
+    {
+        using (World w = new World())
+        {
+            w.Start().Tap();
+            w.Tap("PlayButton");
+            w.Wait(0.6f);
+            w.Swipe(-200, 0);
+            w.Wait(0.6f);
+            w.Tap("NextButton");
+            w.Wait(0.6f);
+            w.Swipe(-200, 0);
+            w.Wait(2);
+            Assert.Equal(3 * -16f, World.Find("HowToPlayContainer").transform.position.x, 1);
+            w.Tap("NextButton");
+            w.Frames(3);
+            Assert.Equal("GamePlay", w.Current);
+            Assert.False(SelraVanFSM.gameState.isFirstGame());
+        }
+    }
+
+    [Fact]
+    public void OptionsSlidersSetAndStoreTheVolumes()
+    {
+        using (World w = new World())
+        {
+            w.Start().Tap();
+            w.Tap("OptionsButton");
+            // A move reaches the slider twice (once as the active element, once in the list),
+            // so 20 pixels move it as 40 would: half of its travel.
+            w.Drag("MusicSliderButton", -20);
+            w.Drag("SfxSliderButton", -20);
+            Assert.Equal(0.5f, PlayerPrefs.GetFloat("MusicVolume", 1), 2);
+            Assert.Equal(0.5f, PlayerPrefs.GetFloat("SfxVolume", 1), 2);
+            Assert.Equal(0.5f, AudioListener.volume, 2);
+            Assert.True(w.Said("Sound: MA_s_slider_tick at volume 0.50"));
+            w.Tap("HowToPlayButton");
+            Assert.Equal("HowToPlayMenu", w.Current);
+        }
+    }
+
+    [Fact]
+    public void HowToPlayFromOptionsReturnsToOptionsFromTheFirstPageAndTheLast()
+    {
+        using (World w = new World())
+        {
+            w.Start().Tap();
+            w.Tap("OptionsButton");
+            w.Tap("HowToPlayButton");
+            w.Wait(0.6f);
+            w.Tap("BackButton");
+            Assert.Equal("OptionsMenu", w.Current);
+            w.Tap("HowToPlayButton");
+            for (int page = 0; page < 3; page++)
+            {
+                w.Wait(0.6f);
+                if (page == 1) w.Swipe(-200, 0); else w.Tap("NextButton");
+            }
+            w.Wait(0.6f);
+            w.Tap("NextButton");
+            Assert.Equal("OptionsMenu", w.Current);
+        }
+    }
+
+    [Fact]
+    public void GalleryFromGameOverFadesTheUnlockedOverlaysAndBackLeadsToTheMainMenu()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore("MaxLevelUnlocked=2\n");
+            w.Start().EnterGame();
+            for (int life = 0; life < 3; life++) w.CrossOwnLine();
+            w.Tap("GalleryButton");
+            Assert.Equal("ExtrasMenu", w.Current);
+            w.Wait(1);
+            Assert.Equal(0f, World.Find("LockedOverlay2").GetComponent<ForgeSprite>().color.a);
+            Assert.Equal(1f, World.Find("LockedOverlay3").GetComponent<ForgeSprite>().color.a);
+            w.Tap("SelectLevelButton3");
+            Assert.Equal("ExtrasMenu", w.Current);
+            w.Tap("BackButton");
+            Assert.Equal("MainMenu", w.Current);
+        }
+    }
+
+    [Fact]
+    public void ExtrasViewerSwipesThroughTheBackgroundsWithCounterAndLock()
+    {
+        using (World w = new World())
+        {
+            w.Prefs("MaxLevelUnlocked=2\n");
+            w.Start().Tap();
+            w.Tap("ExtrasButton");
+            w.Wait(1);
+            CCText counter = World.Find("Numbers").GetComponent<CCText>();
+            Assert.Equal("01/09", counter.Text);
+            Assert.Equal("Level1", World.Find("Image").renderer.material.GetTexture("_MainTex").name);
+            Assert.False(World.Find("Lock").renderer.enabled);
+            w.Swipe(-200, 0);
+            w.Wait(1);
+            w.Swipe(-200, 0);
+            w.Wait(1);
+            Assert.Equal("03/09", counter.Text);
+            Assert.True(World.Find("Lock").renderer.enabled);
+            w.Swipe(200, 0);
+            w.Wait(1);
+            Assert.Equal("02/09", counter.Text);
+            Assert.False(World.Find("Lock").renderer.enabled);
+            w.Tap("BackButton");
+            Assert.Equal("MainMenu", w.Current);
+        }
+    }
+
+    [Fact]
+    public void PlayingALevelFillsTheSmallerSideKillsTheEnclosedEnemyAndLoadsTheNextLevel()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().EnterGame();
+            Assert.Equal("GamePlay", w.Current);
+            Assert.NotNull(World.Find("GameArea_1"));
+            Assert.Single(World.Play.enemies);
+            float y = World.Play.player.transform.position.y;
+            w.Wait(0.2f);
+            Assert.NotEqual(y, World.Play.player.transform.position.y);
+            w.EncloseEnemies();
+            Assert.InRange(World.App.levelProgress, 1, 50);
+            Assert.Equal(1, World.App.levelKilledEnemies);
+            Assert.True(w.Said("Sound: Win"));
+            w.Wait(3.5f);
+            Assert.Equal("IngameCompleted", w.Current);
+            Assert.Null(World.Find("GameArea_2"));
+            w.Tap();
+            Assert.NotNull(World.Find("GameArea_2"));
+            Assert.Equal(1, SelraVanFSM.gameState.getMaxLevelUnlocked());
+            Assert.Equal(1, SelraVanFSM.gameState.getTotalKilledEnemies());
+        }
+    }
+
+    [Fact]
+    public void LivesAreLostToTheOwnLineAnEnemyOnTheLineAndTimeThenTheGameIsOver()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().EnterGame();
+            w.Wait(0.2f);
+            w.CrossOwnLine();
+            Assert.Equal(2, World.App.remainingLives);
+            Assert.Equal(-4.7f, World.Play.player.transform.position.x, 1);
+
+            Enemy enemy = World.Play.enemies[0];
+            Vector3 crayon = World.Play.player.transform.position;
+            enemy.transform.position = new Vector3(crayon.x + 3, crayon.y + 0.3f, -0.5f);
+            enemy.deltaX = enemy.deltaY = 0;
+            w.Swipe(200, 0);
+            w.Wait(3);
+            Assert.Equal(1, World.App.remainingLives);
+
+            w.Wait(World.App.gameTimerLimit + 4);
+            Assert.True(w.Said("Sound: Clock"));
+            Assert.Equal(0, World.App.remainingLives);
+            Assert.True(w.Said("Sound: lostGame"));
+            Assert.Equal("InGameGameOver", w.Current);
+            Assert.Equal("1", World.Text("MaxLevelValue"));
+            w.Tap("ReplayButton");
+            Assert.Equal("GamePlay", w.Current);
+            Assert.Equal(3, World.App.remainingLives);
+        }
+    }
 }

@@ -51,6 +51,7 @@ public class World : IDisposable
     // A restart of the program: the engine is cleared, the stored settings stay.
     public World Restart()
     {
+        EngineHost.Quit();
         Log.Clear();
         Clear();
         return Start();
@@ -79,14 +80,14 @@ public class World : IDisposable
     // A touch on the object's place on screen, with the Fire1 button, as the player's tap.
     public void Tap(string name)
     {
-        Frames(1);
+        Frames(3);
         Vector2 at = ScreenPoint(Find(name).transform.position);
         Frames(1, Touches(TouchPhase.Began, at, Vector2.zero), true);
         Frames(1, Touches(TouchPhase.Ended, at, Vector2.zero));
-        Frames(2);
+        Frames(4);
     }
 
-    public void Tap() { Frames(1, null, true); Frames(2); }
+    public void Tap() { Frames(1, null, true); Frames(4); }
 
     public void Swipe(float dx, float dy)
     {
@@ -98,7 +99,7 @@ public class World : IDisposable
 
     public void Drag(string name, float dx)
     {
-        Frames(1);
+        Frames(3);
         Vector2 at = ScreenPoint(Find(name).transform.position);
         Frames(1, Touches(TouchPhase.Began, at, Vector2.zero));
         at.x += dx;
@@ -177,7 +178,7 @@ public class World : IDisposable
             }
             else
             {
-                Place(go);
+                Place(go, entry.EndsWith("*"));
                 go.AddComponent<BoxCollider>();
                 if (entry.EndsWith("*")) go.AddComponent<ForgeSliderButton>().sliderLength = 3;
                 else go.AddComponent<ForgeTwoStateButton>();
@@ -192,11 +193,12 @@ public class World : IDisposable
         return go;
     }
 
-    // Buttons on a grid, one unit apart after the GUI's scaling.
-    private void Place(GameObject go)
+    // Buttons on a grid, apart after the GUI's scaling; a slider takes a row of its own.
+    private void Place(GameObject go, bool slider)
     {
+        if (slider) placed = (placed + 3) / 4 * 4;
         go.transform.localPosition = new Vector3(-4.5f + (placed % 4) * 3, 4 - (placed / 4) * 1.5f, 0);
-        placed++;
+        placed += slider ? 4 : 1;
     }
 
     // ---- the game ----
@@ -229,4 +231,19 @@ public class World : IDisposable
         Swipe(200, 0);
         Wait(3.2f);
     }
+
+    // The crayon crosses its own line, and the life is over once the dying has run.
+    public void CrossOwnLine()
+    {
+        Swipe(200, 0);
+        Wait(0.5f);
+        Swipe(0, 200);
+        Wait(0.3f);
+        Swipe(-200, 0);
+        Wait(0.1f);
+        Swipe(0, -200);
+        Wait(2.5f);
+    }
+
+    public static string Text(string name) { return Find(name).GetComponent<TextMesh>().text; }
 }
