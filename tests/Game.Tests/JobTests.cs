@@ -212,4 +212,214 @@ public class JobTests
             Assert.Equal(3, World.App.remainingLives);
         }
     }
+
+    [Fact]
+    public void ADoubleTapScaresTheEnemiesAwayThenCoolsDown()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().EnterGame();
+            Enemy enemy = World.Play.enemies[0];
+            Vector3 crayon = World.Play.player.transform.position;
+            enemy.transform.position = new Vector3(crayon.x + 1.5f, crayon.y, -0.5f);
+            w.Frames(1, null, true);
+            w.Frames(2);
+            w.Frames(1, null, true);
+            Assert.True(w.Said("Sound: Scream_2"));
+            Assert.True(enemy.isScared);
+            Assert.Equal(Crayon.MoveState.Scream, World.Play.player.moveState);
+            w.Wait(1);
+            Assert.Equal(Crayon.MoveState.FollowBorders, World.Play.player.moveState);
+            Assert.True(enemy.transform.position.x > crayon.x + 2);
+            w.Frames(1, null, true);
+            w.Frames(2);
+            w.Frames(1, null, true);
+            Assert.True(w.Said("Sound: notReady"));
+            w.Wait(10);
+            w.Log.Clear();
+            w.Frames(1, null, true);
+            w.Frames(2);
+            w.Frames(1, null, true);
+            Assert.True(w.Said("Sound: Scream_2"));
+        }
+    }
+
+    [Fact]
+    public void TheInGameDisplayFollowsLivesProgressAndTime()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().EnterGame();
+            Assert.Equal("3", World.Text("LifeValue"));
+            w.EncloseEnemies();
+            Assert.Equal(World.App.levelProgress.ToString(), World.Text("ProgressValue"));
+            Assert.NotEqual("0", World.Text("ProgressValue"));
+            float expected = -World.App.gameTimer * 10.70f / World.App.gameTimerLimit;
+            Assert.Equal(expected, World.Find("TimeBar").transform.localPosition.x, 1);
+            Assert.True(expected < -0.1f);
+        }
+    }
+
+    [Fact]
+    public void PauseResumesRestartsAndExitsAfterConfirmingAndHasOptions()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().EnterGame();
+            w.Tap("PauseButton");
+            Assert.Equal("InGamePause", w.Current);
+            float time = World.App.gameTimer;
+            w.Wait(1);
+            Assert.Equal(time, World.App.gameTimer);
+            w.Tap("ResumeButton");
+            Assert.False(GameFSM.gamePaused);
+            w.Wait(1);
+            Assert.True(World.App.gameTimer > time);
+
+            w.Tap("PauseButton");
+            w.Tap("RestartButton");
+            Assert.Equal("ConfirmRestartFromPause", w.Current);
+            w.Tap("YesButton");
+            Assert.Equal("GamePlay", w.Current);
+            Assert.True(World.App.gameTimer < 0.5f);
+
+            w.Tap("PauseButton");
+            w.Tap("OptionButton");
+            Assert.Equal("IngameOptions", w.Current);
+            w.Drag("MusicSliderButton", -20);
+            Assert.Equal(0.5f, PlayerPrefs.GetFloat("MusicVolume", 1), 2);
+            w.Tap("BackButton");
+            Assert.Equal("InGamePause", w.Current);
+            w.Tap("ExitButton");
+            Assert.Equal("ConfirmExit", w.Current);
+            w.Tap("YesButton");
+            Assert.Equal("MainMenu", w.Current);
+        }
+    }
+
+    [Fact]
+    public void AfterLevelNineTheCompletedScreenOffersTheGallery()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start();
+            SelraVanFSM.gameState.isUnlocked = true;
+            w.EnterGame();
+            for (int level = 1; level <= 9; level++)
+            {
+                Assert.NotNull(World.Find("GameArea_" + level));
+                w.EncloseEnemies();
+                w.Wait(3.5f);
+                if (level < 9) w.Tap();
+            }
+            Assert.Equal("InGameGameCompleted", w.Current);
+            Assert.Equal("9", World.Text("KilledEnemiesValue"));
+            Assert.Equal(9, SelraVanFSM.gameState.getMaxLevelUnlocked());
+            w.Tap("GalleryButton");
+            Assert.Equal("ExtrasMenu", w.Current);
+            w.Tap("SelectLevelButton9");
+            Assert.Equal("ExtrasViewMenu", w.Current);
+        }
+    }
+
+    [Fact]
+    public void ReachingLevelFourLockedOpensTheUnlockScreensWhichOnlyAPurchasePasses()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().Tap();
+            w.Tap("UnlockLevelsButton");
+            w.Tap("UnlockButton");
+            Assert.Equal("Loading", w.Current);
+            w.Wait(1);
+            Assert.Equal("Unlock", w.Current);
+            test.prevPressed = true;
+            w.Frames(4);
+            Assert.Equal("MainMenu", w.Current);
+
+            for (int game = 0; game < 2; game++)
+            {
+                w.EnterGame();
+                for (int level = 1; level <= 3; level++)
+                {
+                    w.EncloseEnemies();
+                    w.Wait(3.5f);
+                    if (level < 3) w.Tap();
+                }
+                Assert.Equal("IngameUnlock", w.Current);
+                Assert.Null(World.Find("GameArea_4"));
+                w.Tap("UnlockButton");
+                w.Wait(3);
+                Assert.Equal("Unlock", w.Current);
+                Assert.False(SelraVanFSM.gameState.isUnlocked);
+                if (game == 0)
+                {
+                    test.prevPressed = true;
+                    w.Frames(4);
+                    Assert.Equal("MainMenu", w.Current);
+                }
+            }
+            SelraVanFSM.gameState.isUnlocked = true;
+            w.Frames(4);
+            Assert.Equal("AfterUnlock", w.Current);
+            w.Tap();
+            w.Frames(4);
+            Assert.NotNull(World.Find("GameArea_4"));
+            Assert.True(GameFSM.getGameCamera().camera.enabled);
+        }
+    }
+
+    [Fact]
+    public void VolumesFirstGameHighestLevelAndKillsSurviveARestart()
+    {
+        using (World w = new World())
+        {
+            w.Start().Tap();
+            w.Tap("OptionsButton");
+            w.Drag("MusicSliderButton", -20);
+            w.Drag("SfxSliderButton", -20);
+            w.Tap("BackButton");
+            w.Tap("PlayButton");
+            for (int page = 0; page < 4; page++) { w.Wait(0.6f); w.Tap("NextButton"); }
+            w.Frames(4);
+            w.EncloseEnemies();
+            w.Wait(3.5f);
+            w.Tap();
+
+            w.Restart();
+            Assert.Equal(0.5f, AudioListener.volume, 2);
+            Assert.Equal(0.5f, SelraVanFSM.gameState.volume.GetMusicVolume(), 2);
+            Assert.False(SelraVanFSM.gameState.isFirstGame());
+            Assert.Equal(1, SelraVanFSM.gameState.getMaxLevelUnlocked());
+            Assert.Equal(1, SelraVanFSM.gameState.getTotalKilledEnemies());
+        }
+    }
+
+    [Fact]
+    public void MenuAndGameLoopsCrossFadeAndTheGameLoopStopsWhenALevelIsWon()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().Wait(0.5f);
+            AudioSource[] loops = SelraVanFSM.musicHandler.gameObject.GetComponents<AudioSource>();
+            AudioSource menu = loops.Single(s => s.clip != null && s.clip.name == "MenuLoop");
+            Assert.Equal(1f, menu.volume);
+            w.Tap();
+            w.EnterGame();
+            AudioSource game = loops.Single(s => s.clip != null && s.clip.name == "GameLoop");
+            Assert.InRange(game.volume, 0.1f, 0.9f);
+            Assert.InRange(menu.volume, 0.1f, 0.9f);
+            w.Wait(0.5f);
+            Assert.Equal(1f, game.volume);
+            Assert.False(menu.isPlaying);
+            w.EncloseEnemies();
+            Assert.False(game.isPlaying);
+        }
+    }
 }
