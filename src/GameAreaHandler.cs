@@ -283,8 +283,8 @@ public class GameAreaHandler
 		float delta = accuracy * 0.5f; 
 		// Inverse of the conversion above; RoundToInt snaps to the nearest cell and may return
 		// indices outside the board, which callers must check.
-		int xResult = Mathf.RoundToInt(((xOffset / widthScale) - delta) / accuracy) + (widthInt / 2);
-		int yResult = Mathf.RoundToInt(((yOffset / heightScale) - delta) / accuracy) + (heightInt / 2);
+		int xResult = Mathf.RoundToInt(((xOffset / widthScale) - delta) / accuracy + (widthInt / 2f));
+		int yResult = Mathf.RoundToInt(((yOffset / heightScale) - delta) / accuracy + (heightInt / 2f));
 		return new Vec2int(xResult, yResult);
 	}
 	
