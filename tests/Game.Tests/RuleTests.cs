@@ -184,4 +184,29 @@ public class RuleTests
             Assert.False(loops[0].isPlaying || loops[1].isPlaying);
         }
     }
+
+    [Fact]
+    public void EnemiesBounceOffTheBorderAndSwapVelocitiesWhenTheyMeet()
+    {
+        using (World w = new World())
+        {
+            w.PlayedBefore();
+            w.Start().EnterGame();
+            Enemy enemy = World.Play.enemies[0];
+            enemy.transform.position = new Vector3(4.2f, 0, -0.5f);
+            enemy.deltaX = 1;
+            enemy.deltaY = 0;
+            w.Wait(1);
+            Assert.Equal(-1f, enemy.deltaX);
+            Assert.InRange(enemy.transform.position.x, 3.5f, 4.7f);
+
+            Enemy other = ((GameObject)Object.Instantiate(Resources.Load(AppSettings.ENEMY_2_PREFAB))).GetComponent<Enemy>();
+            other.transform.position = enemy.transform.position + new Vector3(0.5f, 0, 0);
+            other.deltaX = 0;
+            other.deltaY = 2;
+            w.Frames(1);
+            Assert.Equal(2f, enemy.deltaY);
+            Assert.Equal(-1f, other.deltaX);
+        }
+    }
 }
