@@ -31,7 +31,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             if (original is GameObject) return Engine.Clone((GameObject)original, null);
-            if (original is Component) return Engine.Clone(((Component)original).gameObject, null).GetComponent(original.GetType());
             return original;
         }
 
@@ -65,11 +64,9 @@ namespace UnityEngine
             if (inScene) Engine.objects.Add(this);
         }
 
-        public GameObject gameObject { get { return this; } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public T GetComponent<T>() where T : Component { return GetComponent(typeof(T)) as T; }
 
@@ -117,11 +114,10 @@ namespace UnityEngine
         public Renderer renderer { get { return gameObject.renderer; } }
         public Camera camera { get { return gameObject.camera; } }
         public Animation animation { get { return gameObject.animation; } }
-        public AudioSource audio { get { return gameObject.audio; } }
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         internal void Attach(GameObject go) { gameObject = go; }
         public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
     }
 
     public class Behaviour : Component

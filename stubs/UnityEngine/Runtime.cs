@@ -63,7 +63,7 @@ namespace UnityEngine
         public static int height { get { return 960; } }
     }
 
-    public enum RuntimePlatform { WindowsEditor, OSXEditor, WindowsWebPlayer, OSXWebPlayer, LinuxPlayer }
+    public enum RuntimePlatform { WindowsEditor, WindowsWebPlayer, OSXWebPlayer, LinuxPlayer }
 
     public class AsyncOperation
     {
@@ -143,8 +143,8 @@ namespace UnityEngine
         public static void LogError(object message) { Engine.Log("Error: " + message); }
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { CancelOnInput }
+    public enum FullScreenMovieScalingMode { AspectFit }
 
     // No video device here: a movie returns at once.
     public static class Handheld
@@ -152,6 +152,6 @@ namespace UnityEngine
         public static void PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode) { }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { SolidColor = 2, Nothing = 4 }
     public enum TextureFormat { RGBA32 = 4 }
 }

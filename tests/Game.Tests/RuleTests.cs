@@ -139,6 +139,9 @@ public class RuleTests
             Assert.Equal(DrawResult.ClosedArea, result);
             Assert.Equal(PointType.InnerArea, At(board, 40, 90));
             Assert.Equal(PointType.Empty, At(board, 40, 30));
+            board.copyDataToTextureFake();
+            Texture2D data = (Texture2D)World.Find("GameArea_0").renderer.material.GetTexture("_GameDataTex");
+            Assert.Equal(Color.green.g, data.GetPixel(40, 90).g);
             int filled = 0, empty = 0;
             for (int x = 0; x < 80; x++)
                 for (int y = 0; y < 107; y++)
