@@ -121,22 +121,6 @@ public class ForgeTests
     }
 
     [Fact]
-    public void TheOptionsVolumeBarShrinksTowardsItsRightEnd()
-    {
-        using (World w = new World())
-        {
-            w.Start().Tap();
-            w.Tap("OptionsButton");
-            Mesh bar = World.Find("MusicEmptyBar").GetComponent<MeshFilter>().mesh;
-            Assert.Equal(0.25f, bar.vertices[0].x, 3);
-            Assert.Equal(0.25f, bar.vertices[1].x, 3);
-            w.Drag("MusicSliderButton", -20);
-            Assert.Equal(0f, bar.vertices[0].x, 3);
-            Assert.Equal(0.25f, bar.vertices[1].x, 3);
-        }
-    }
-
-    [Fact]
     public void AnAnimationShowsEachFrameUntilItsEndTimeAndStopsUnlessItLoops()
     {
         using (World w = new World())

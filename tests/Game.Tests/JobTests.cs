@@ -70,10 +70,16 @@ public class JobTests
         {
             w.Start().Tap();
             w.Tap("OptionsButton");
+            // The empty bar shrinks towards its right end: none of it shows at full volume.
+            Mesh bar = World.Find("MusicEmptyBar").GetComponent<MeshFilter>().mesh;
+            Assert.Equal(0.25f, bar.vertices[0].x, 3);
+            Assert.Equal(0.25f, bar.vertices[1].x, 3);
             // A move reaches the slider twice (once as the active element, once in the list),
             // so 20 pixels move it as 40 would: half of its travel.
             w.Drag("MusicSliderButton", -20);
             w.Drag("SfxSliderButton", -20);
+            Assert.Equal(0f, bar.vertices[0].x, 3);
+            Assert.Equal(0.25f, bar.vertices[1].x, 3);
             Assert.Equal(0.5f, PlayerPrefs.GetFloat("MusicVolume", 1), 2);
             Assert.Equal(0.5f, PlayerPrefs.GetFloat("SfxVolume", 1), 2);
             Assert.Equal(0.5f, AudioListener.volume, 2);
