@@ -82,10 +82,10 @@ public class ForgeSprite : MonoBehaviour
     public void ForcedUpdate()
     {
         isDirty = false;
-        AcquireTexture();
+        Vector2 quadSize = size;
 
         // Centre anchor: the quad's middle sits on the pivot.
-        Vector2 half = new Vector2(size.x * _spriteScale.x * 0.5f, size.y * _spriteScale.y * 0.5f);
+        Vector2 half = new Vector2(quadSize.x * _spriteScale.x * 0.5f, quadSize.y * _spriteScale.y * 0.5f);
         Vector2[] corners = { new Vector2(-half.x, half.y), new Vector2(half.x, half.y), new Vector2(-half.x, -half.y), new Vector2(half.x, -half.y) };
         float cos = Mathf.Cos(_ccwRotation * Mathf.Deg2Rad);
         float sin = Mathf.Sin(_ccwRotation * Mathf.Deg2Rad);
