@@ -229,24 +229,18 @@ public class JobTests
             Enemy enemy = World.Play.enemies[0];
             Vector3 crayon = World.Play.player.transform.position;
             enemy.transform.position = new Vector3(crayon.x + 1.5f, crayon.y, -0.5f);
-            w.Frames(1, null, true);
-            w.Frames(2);
-            w.Frames(1, null, true);
+            w.DoubleTap();
             Assert.True(w.Said("Sound: Scream_2"));
             Assert.True(enemy.isScared);
             Assert.Equal(Crayon.MoveState.Scream, World.Play.player.moveState);
             w.Wait(1);
             Assert.Equal(Crayon.MoveState.FollowBorders, World.Play.player.moveState);
             Assert.True(enemy.transform.position.x > crayon.x + 2);
-            w.Frames(1, null, true);
-            w.Frames(2);
-            w.Frames(1, null, true);
+            w.DoubleTap();
             Assert.True(w.Said("Sound: notReady"));
             w.Wait(10);
             w.Log.Clear();
-            w.Frames(1, null, true);
-            w.Frames(2);
-            w.Frames(1, null, true);
+            w.DoubleTap();
             Assert.True(w.Said("Sound: Scream_2"));
         }
     }

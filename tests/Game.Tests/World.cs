@@ -89,6 +89,9 @@ public class World : IDisposable
 
     public void Tap() { Frames(1, null, true); Frames(4); }
 
+    // Two presses of Fire1 a tenth of a second apart.
+    public void DoubleTap() { Frames(1, null, true); Frames(2); Frames(1, null, true); }
+
     public void Swipe(float dx, float dy)
     {
         Vector2 at = new Vector2(320, 480), step = new Vector2(dx / 4, dy / 4);
