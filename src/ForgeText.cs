@@ -33,7 +33,7 @@ public class ForgeText : ForgeTextBase
             string assetsLocation = ForgeTextManager.GetFontLocalizedLocation();
 
             CCFont font = (CCFont)Resources.Load(assetsLocation + "font", typeof(CCFont));
-            ccText.Font = font;
+            if (ccText != null) ccText.Font = font;
             MeshRenderer renderer = (MeshRenderer)this.renderer;
             String materialName = renderer.sharedMaterial.name;
             // The localized material is looked up by the current material's name, so each
@@ -58,8 +58,8 @@ public class ForgeText : ForgeTextBase
             }
         }
 
-        // Children with no ForgeText of their own receive the same string, which may be null for
-        // an invalid id.
+        // Children with no ForgeText of their own receive the same string, or the same placeholder
+        // for an invalid id.
         if (updateChildren)
         {
             int count = transform.GetChildCount();
@@ -75,7 +75,7 @@ public class ForgeText : ForgeTextBase
 
                 if (cText != null)
                 {
-                    cText.Text = fetchedText;
+                    cText.Text = fetchedText != null ? fetchedText : "-- Invalid text ID --";
                 }
             }
         }

@@ -147,9 +147,9 @@ public class ForgeTextureManager
         AtlasEntry atlasEntry;
         if (atlasMap.ContainsKey(atlasName))
         {
-            // The error is only logged; the Add below then throws on the duplicate key and stops
-            // loading this atlas.
+            // The error is logged and this atlas is skipped; the others still load.
             Utils.LogError("There is already a loaded atlas with the same name!\nName is {0}", atlasName);
+            return;
         }
         atlasEntry = new AtlasEntry();
         atlasMap.Add(atlasName, atlasEntry);
@@ -210,9 +210,9 @@ public class ForgeTextureManager
             if (textureInfoMap.ContainsKey(textureName))
             {
                 TextureInfoEntry other = textureInfoMap[textureName];
-                // Logged only; the Add below throws on the duplicate, so the later sprite is never
-                // registered.
+                // Logged, and the later sprite is never registered.
                 Utils.LogError("I found two textures with the same name! This is baaaaaaad!\nName is {0}\nOne is in atlas '{1}' and the other is in atlas '{2}'", textureName, atlasName, other.atlas.name);
+                continue;
             }
 
             TextureInfoEntry newEntry;

@@ -506,6 +506,7 @@ public class GameAreaHandler
 		bool canProceed = false;
 		while (true)	// ok let us link this object to wherever it is pointing at
 		{	
+			canProceed = false;
 			Vec2int unlinkedAdjacentCellNext = getCcwAdjacentPoint(unlinkedCellPoint, searchDirectionIndex);
 			// Tries the four edge directions, turning two index steps at a time, skipping the way
 			// the cell was entered.
