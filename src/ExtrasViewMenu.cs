@@ -53,7 +53,7 @@ public class ExtrasViewMenu : AppFSM.GuiSceneState
 		// pivot 0 is centred.
 		imageDelta = -( imageRoot.transform.position.x );
 		totalImage = 9;
-		currentImageNumber = 1;
+		currentImageNumber = SelraVanFSM.appFSM.currentLevel;
 		currentImagePivot = -imageDelta;
 		mState = InternalState.Loading;
 		
@@ -72,7 +72,7 @@ public class ExtrasViewMenu : AppFSM.GuiSceneState
 		{
 			Transform item = imageRoot.transform.FindChild( "Image" );
 			
-			float aspect = Camera.current.GetScreenWidth() / Camera.current.GetScreenHeight();
+			float aspect = Camera.mainCamera.GetScreenWidth() / Camera.mainCamera.GetScreenHeight();
 			// Screens narrower than 2:3 shrink the image by aspect/(2/3), so 9:16 (0.5625) gives
 			// about 0.84. This runs once, on the first update.
 			if( aspect < 0.666666f )

@@ -67,8 +67,6 @@ public class ForgeSliderButton : ForgeGuiElement
         // update position...
         if (adaptPosition)
         {
-            // Both bounds are only set when adaptPosition is true; otherwise both stay 0 and
-            // dragging cannot move the knob.
             minHorizontalPosition = transform.localPosition.x;
             maxHorizontalPosition = transform.localPosition.x;
 
@@ -106,6 +104,12 @@ public class ForgeSliderButton : ForgeGuiElement
                 Vector2 bgScale = parentBg.GetBackgroundScale();
                 maxHorizontalPosition += sliderLength * bgScale.x;
             }
+        }
+        else
+        {
+            // Unadapted, the knob travels sliderLength from where it stands.
+            minHorizontalPosition = transform.localPosition.x;
+            maxHorizontalPosition = minHorizontalPosition + sliderLength;
         }
     }
 
@@ -241,7 +245,7 @@ public class ForgeSliderButton : ForgeGuiElement
 
     private void SetPercentageToPosition(float xPos)
     {
-        // Divides by the range width; if min equals max this yields NaN or infinity.
+        // Divides by the range width, which adaptResolution sets on Start.
         _percentage = (xPos - minHorizontalPosition) * 100.0f / (maxHorizontalPosition - minHorizontalPosition);
     }
 

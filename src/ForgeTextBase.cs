@@ -44,7 +44,7 @@ public class ForgeTextBase : MonoBehaviour {
 	/// </summary>
 	protected float GetOriginalAspectRatio()
 	{
-		GameObject objAux = this.transform.parent.gameObject;
+		GameObject objAux = this.transform.parent != null ? this.transform.parent.gameObject : null;
 		while (objAux != null)
 		{
 			ForgeGuiRoot guiOrig = objAux.GetComponent<ForgeGuiRoot>();
@@ -52,7 +52,7 @@ public class ForgeTextBase : MonoBehaviour {
 			{
 				return guiOrig.referenceWidth / guiOrig.referenceHeight;
 			}
-			objAux = objAux.transform.parent.gameObject;
+			objAux = objAux.transform.parent != null ? objAux.transform.parent.gameObject : null;
 		}
 		return 1.0f;
 	}

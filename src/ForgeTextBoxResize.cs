@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shrinks the whole object so the text fits the box width it had at Start.
+/// Shrinks the whole object so the text fits the box width it had at Start, and restores the
+/// starting scale when the text fits.
 /// </summary>
 [RequireComponent(typeof(CCText),typeof(ForgeTextBase))]
 public class ForgeTextBoxResize : MonoBehaviour
@@ -63,6 +64,7 @@ public class ForgeTextBoxResize : MonoBehaviour
 		if (ratio < 1) 
 		{
 			_text.Width = _startingBoxWidth;
+			transform.localScale = new Vector3(_startingScale, _startingScale, 1);
 		}
 		else
 		{

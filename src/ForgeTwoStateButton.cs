@@ -118,7 +118,7 @@ public class ForgeTwoStateButton : ForgeGuiElement {
 	}
 	
 	/// <summary>
-	/// Clears the hold but leaves the pressed texture and colour showing.
+	/// Clears the hold and shows the normal texture and colour again.
 	/// </summary>
 	public void ForceRelease()
 	{
@@ -126,8 +126,8 @@ public class ForgeTwoStateButton : ForgeGuiElement {
 		
 		ForgeSprite sprite = gameObject.GetComponent<ForgeSprite>();
 		if(sprite) {
-			sprite.textureName = pressedTexture;
-			sprite.color = pressedColor;
+			sprite.textureName = normalTexture;
+			sprite.color = normalColor;
 		}
 	}
 

@@ -105,7 +105,8 @@ public class IngameGUI : GuiSceneState {
 		}
 					
 		if (lifeCounter == null) {
-			lifeCounter = GameObject.Find("LifeValue").GetComponent<InGameValueDisplay>();
+			GameObject lifeValue = GameObject.Find("LifeValue");
+			if (lifeValue != null) lifeCounter = lifeValue.GetComponent<InGameValueDisplay>();
 		}
 		else {
 			// Life number
@@ -113,7 +114,8 @@ public class IngameGUI : GuiSceneState {
 		}
 		
 		if (progressCounter == null) {
-			progressCounter = GameObject.Find("ProgressValue").GetComponent<InGameValueDisplay>();
+			GameObject progressValue = GameObject.Find("ProgressValue");
+			if (progressValue != null) progressCounter = progressValue.GetComponent<InGameValueDisplay>();
 		}
 		else {
 			// Progress number
@@ -923,6 +925,9 @@ public class MainMenu : GuiSceneState {
 			button.releasedAction = new ForgeFsmTransitionAction(parent, tLoading);
 		}
 		sceneWrapper.AddGuiElement(button);
+		
+		// The viewer opens at currentLevel; from here that is the first image.
+		SelraVanFSM.appFSM.currentLevel = 1;
 	}
 }
 public class MenuUnlock : GuiSceneState {

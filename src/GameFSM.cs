@@ -452,6 +452,7 @@ public class GamePlay : State
 		switch(internalState)
 		{
 		case InternalStates.InitNewLevel:
+			if (timeOver) Destroy(timeOver);
 			gameArea.resetToStartLevel();
 			gameArea.copyDataToTexture();	
 		
@@ -484,6 +485,7 @@ public class GamePlay : State
 		case InternalStates.InitLevelAfterDeath:
 			// After a death, level progress and kill counts are kept. Only the timer and the
 			// bonuses reset.
+			if (timeOver) Destroy(timeOver);
 			gameArea.resetToAfterDeath();
 			gameArea.copyDataToTexture();	
 		
@@ -736,8 +738,8 @@ public class GamePlay : State
 	public void sendDeathSignal(Transform killerEnemy)
 	{
 		// Ignores kills after the player is already dead, so one death never starts the dying
-		// sequence twice.
-		if (!player.isDead())
+		// sequence twice, and after the level is completed, which would discard it.
+		if (!player.isDead() && !levelCompleted)
 		{
 			internalState = InternalStates.PlayerDying;
 			myTimer = 0.0f;

@@ -17,6 +17,7 @@ public class Loading : GuiSceneState
 		base.OnInit();
 		
 		sceneWrapper.SetSceneRoot( GameObject.Find( "LoadingRoot" ) );
+		time = 0f;
 	}
 	
 	private float time = 0f;

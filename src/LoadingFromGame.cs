@@ -17,6 +17,7 @@ public class LoadingFromGame : GuiSceneState
 		base.OnInit();
 		
 		sceneWrapper.SetSceneRoot( GameObject.Find( "LoadingRoot" ) );
+		time = 0f;
 	}
 	
 	private float time = 0f;

@@ -30,8 +30,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current { get { return mainCamera; } }
-
         // An orthographic camera looks along +z; a screen point becomes a ray from the near side.
         public Ray ScreenPointToRay(Vector3 p)
         {

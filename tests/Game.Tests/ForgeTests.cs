@@ -53,6 +53,7 @@ public class ForgeTests
             Assert.Equal("crayon_idle_2", sprite.textureName);
             Assert.True(button.OnConsumeInput(Touch(TouchPhase.Began, go, 300)));
             button.ForceRelease();
+            Assert.Equal("crayon_idle_1", sprite.textureName);
             Assert.False(button.OnConsumeInput(Touch(TouchPhase.Began, go, 300)));
         }
     }
@@ -79,6 +80,19 @@ public class ForgeTests
             slider.OnConsumeInput(Touch(TouchPhase.Moved, go, -900));
             Assert.Equal(0f, slider.percentage);
             Assert.True(slider.OnConsumeInput(Touch(TouchPhase.Ended, go)));
+
+            // Unadapted, it travels its whole length from where it stands.
+            GameObject fixedGo = new GameObject("FixedSlider");
+            fixedGo.transform.localPosition = new Vector3(1, 0, 0);
+            fixedGo.AddComponent<BoxCollider>();
+            ForgeSliderButton fixedSlider = fixedGo.AddComponent<ForgeSliderButton>();
+            fixedSlider.sliderLength = 3;
+            fixedSlider.adaptPosition = false;
+            w.Frames(2);
+            fixedSlider.OnConsumeInput(Touch(TouchPhase.Began, fixedGo));
+            fixedSlider.OnConsumeInput(Touch(TouchPhase.Moved, fixedGo, 30));
+            Assert.Equal(1.5f, fixedGo.transform.localPosition.x, 3);
+            Assert.Equal(100f / 6, fixedSlider.percentage, 1);
         }
     }
 
@@ -150,6 +164,27 @@ public class ForgeTests
             animation.PlayAnimation("crayon_idle", true);
             Assert.False(animation.IsPlaying());
             Assert.True(w.Said("Animation \"crayon_idle\" not found"));
+        }
+    }
+
+    [Fact]
+    public void ATextOutsideAGuiRootTakesTheScreenAspectAndItsBoxShrinksAndRestoresIt()
+    {
+        using (World w = new World())
+        {
+            GameObject go = new GameObject("Label");
+            go.transform.parent = new GameObject("Box").transform;
+            go.transform.localPosition = new Vector3(3, 0, 0);
+            go.AddComponent<CCText>().Text = "fits";
+            ForgeTextBase text = go.AddComponent<ForgeTextBase>();
+            go.AddComponent<ForgeTextBoxResize>();
+            w.Frames(1);
+            Assert.Equal(2f, go.transform.localPosition.x, 3);
+
+            text.textString = "too wide a text";
+            Assert.Equal(10f / 15, go.transform.localScale.x, 3);
+            text.textString = "short";
+            Assert.Equal(1f, go.transform.localScale.x);
         }
     }
 

@@ -177,8 +177,11 @@ public class JobTests
             Assert.InRange(World.App.levelProgress, 1, 50);
             Assert.Equal(1, World.App.levelKilledEnemies);
             Assert.True(w.Said("Sound: Win"));
+            // An enemy's touch once the level is won costs nothing.
+            World.Play.sendDeathSignal(World.Play.enemies[0].transform);
             w.Wait(3.5f);
             Assert.Equal("IngameCompleted", w.Current);
+            Assert.Equal(3, World.App.remainingLives);
             Assert.Null(World.Find("GameArea_2"));
             w.Tap();
             Assert.NotNull(World.Find("GameArea_2"));
@@ -323,6 +326,8 @@ public class JobTests
             Assert.Equal("ExtrasMenu", w.Current);
             w.Tap("SelectLevelButton9");
             Assert.Equal("ExtrasViewMenu", w.Current);
+            w.Wait(1);
+            Assert.Equal("09/09", World.Find("Numbers").GetComponent<CCText>().Text);
         }
     }
 
@@ -333,14 +338,17 @@ public class JobTests
         {
             w.PlayedBefore();
             w.Start().Tap();
-            w.Tap("UnlockLevelsButton");
-            w.Tap("UnlockButton");
-            Assert.Equal("Loading", w.Current);
-            w.Wait(1);
-            Assert.Equal("Unlock", w.Current);
-            test.prevPressed = true;
-            w.Frames(4);
-            Assert.Equal("MainMenu", w.Current);
+            for (int visit = 0; visit < 2; visit++)
+            {
+                w.Tap("UnlockLevelsButton");
+                w.Tap("UnlockButton");
+                Assert.Equal("Loading", w.Current);
+                w.Wait(1);
+                Assert.Equal("Unlock", w.Current);
+                test.prevPressed = true;
+                w.Frames(4);
+                Assert.Equal("MainMenu", w.Current);
+            }
 
             for (int game = 0; game < 2; game++)
             {
@@ -354,6 +362,7 @@ public class JobTests
                 Assert.Equal("IngameUnlock", w.Current);
                 Assert.Null(World.Find("GameArea_4"));
                 w.Tap("UnlockButton");
+                Assert.Equal("Loading", w.Current);
                 w.Wait(3);
                 Assert.Equal("Unlock", w.Current);
                 Assert.False(SelraVanFSM.gameState.isUnlocked);
