@@ -95,8 +95,6 @@ public class ForgeGuiElement : MonoBehaviour
 
         float currAspectRatio = Camera.mainCamera.aspect;
 
-        float currAspectRatio2 = (float) Screen.width / (float) Screen.height;
-
         float wFactor = 1;
         // The height factor always stays 1; only width adapts to aspect changes.
         float hFactor = 1;

@@ -37,7 +37,7 @@ public class IngameGUI : GuiSceneState {
 		
 		// Fill Objects
 		sceneWrapper.SetSceneRoot( GameObject.Find("InGameGuiMainRoot") );
-		lifeCounter = GameObject.Find("LifeValue").GetComponent<InGameValueDisplay>() as InGameValueDisplay;
+		lifeCounter = GameObject.Find("LifeValue").GetComponent<InGameValueDisplay>();
 		progressCounter = GameObject.Find("ProgressValue").GetComponent<InGameValueDisplay>();
 		
 		// More than one object tagged "EditorOnly" here means an earlier overlay scene is still
@@ -50,7 +50,7 @@ public class IngameGUI : GuiSceneState {
 		timeBar = GameObject.Find("TimeBar");
 		
 		// Set Buttons
-		ForgeTwoStateButton button = GameObject.Find("PauseButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		ForgeTwoStateButton button = GameObject.Find("PauseButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnPausePressed);
 		sceneWrapper.AddGuiElement(button);
 		
@@ -119,7 +119,7 @@ public class IngameGUI : GuiSceneState {
 		}
 		else {
 			// Progress number
-			progressCounter.targetValue = Mathf.RoundToInt((float) SelraVanFSM.appFSM.levelProgress);
+			progressCounter.targetValue = Mathf.RoundToInt(SelraVanFSM.appFSM.levelProgress);
 		}
 				
 	}
@@ -190,19 +190,19 @@ public class IngamePause : GuiSceneState {
 		// Set Buttons
 		ForgeTwoStateButton button;
 		
-		button = GameObject.Find("ResumeButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("ResumeButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnResumePressed);
 		sceneWrapper.AddGuiElement(button);
 		
-		button = GameObject.Find("RestartButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("RestartButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnRestartPressed);
 		sceneWrapper.AddGuiElement(button);
 		
-		button = GameObject.Find("OptionButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("OptionButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnOptionPressed);
 		sceneWrapper.AddGuiElement(button);
 		
-		button = GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnExitPressed);
 		sceneWrapper.AddGuiElement(button);
 	}
@@ -320,13 +320,13 @@ public class IngameUnlock : GuiSceneState {
 		// Set Buttons
 		ForgeTwoStateButton button;
 		
-		button = GameObject.Find("UnlockButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("UnlockButton").GetComponent<ForgeTwoStateButton>();
 		// The unlock button goes straight to "Loading" through the parent FSM. OnUnlockPressed is
 		// not connected to any button.
 		button.releasedAction = new ForgeFsmTransitionAction(parent, Unlock);
 		sceneWrapper.AddGuiElement(button);
 		
-		button = GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnExitPressed);
 		sceneWrapper.AddGuiElement(button);
 	}
@@ -589,17 +589,17 @@ public class IngameOptions : GuiSceneState {
 		initSliders = true;
 			
 		// Set Buttons
-		musicSliderButton = GameObject.Find("MusicSliderButton").GetComponent<ForgeSliderButton>() as ForgeSliderButton;
+		musicSliderButton = GameObject.Find("MusicSliderButton").GetComponent<ForgeSliderButton>();
 		musicSliderButton.movedAction = new ForgeDelegateAction(this.OnMusicSliderMoved);
 		sceneWrapper.AddGuiElement(musicSliderButton);
-		musicSliderBar = GameObject.Find("MusicEmptyBar").GetComponent<ForgeSprite>() as ForgeSprite;
+		musicSliderBar = GameObject.Find("MusicEmptyBar").GetComponent<ForgeSprite>();
 	
-		sfxSliderButton = GameObject.Find("SfxSliderButton").GetComponent<ForgeSliderButton>() as ForgeSliderButton;
+		sfxSliderButton = GameObject.Find("SfxSliderButton").GetComponent<ForgeSliderButton>();
 		sfxSliderButton.movedAction = new ForgeDelegateAction(this.OnSfxSliderMoved);
 		sceneWrapper.AddGuiElement(sfxSliderButton);
-		sfxSliderBar = GameObject.Find("SfxEmptyBar").GetComponent<ForgeSprite>() as ForgeSprite;
+		sfxSliderBar = GameObject.Find("SfxEmptyBar").GetComponent<ForgeSprite>();
 		
-		ForgeTwoStateButton button = GameObject.Find("BackButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		ForgeTwoStateButton button = GameObject.Find("BackButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnBackButtonPressed);
 		sceneWrapper.AddGuiElement(button);
 		
@@ -963,11 +963,11 @@ public class MenuUnlock : GuiSceneState {
 		// Set Buttons
 		ForgeTwoStateButton button;
 		
-		button = GameObject.Find("UnlockButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("UnlockButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeFsmTransitionAction(parent, Unlock);
 		sceneWrapper.AddGuiElement(button);
 		
-		button = GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>() as ForgeTwoStateButton;
+		button = GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>();
 		button.releasedAction = new ForgeDelegateAction(this.OnExitPressed);
 		sceneWrapper.AddGuiElement(button);
 	}
