@@ -80,9 +80,9 @@ public class Crayon : MonoBehaviour
         animationHandler.PlayAnimation("crayon_idle", true);
 
         // audio
-        sfxAreaColored = (AudioClip)Resources.Load("Common/Sounds/NewAudio/CloseShape");
-        sfxCrayonKilled = (AudioClip)Resources.Load("Common/Sounds/NewAudio/Death");
-        sfxScream = (AudioClip)Resources.Load("Common/Sounds/NewAudio/Scream_2");
+        sfxAreaColored = (AudioClip)Resources.Load(AppSettings.SFX_AREA_COLORED);
+        sfxCrayonKilled = (AudioClip)Resources.Load(AppSettings.SFX_CRAYON_KILLED);
+        sfxScream = (AudioClip)Resources.Load(AppSettings.SFX_CRAYON_SCREAM);
         
 		coolDownTime = 0;
     }
@@ -118,7 +118,7 @@ public class Crayon : MonoBehaviour
 				e.isScared = true;
 			}
 		} else
-			audio.PlayOneShot((AudioClip)Resources.Load("Common/Sounds/NewAudio/notReady"));
+			audio.PlayOneShot((AudioClip)Resources.Load(AppSettings.SFX_ABILITY_NOT_READY));
 
 	}
 

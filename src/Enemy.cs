@@ -148,9 +148,9 @@ public class Enemy : MonoBehaviour
         animationHandler.PlayAnimation(animationIdle, true);
 
         // audio
-        sfxEnemyKilled_0 = (AudioClip)Resources.Load("Common/Sounds/NewAudio/MonsterKill1");
-        sfxEnemyKilled_1 = (AudioClip)Resources.Load("Common/Sounds/NewAudio/MonsterKill2");
-        sfxTaunt = (AudioClip)Resources.Load("Common/Sounds/NewAudio/lifeLost");
+        sfxEnemyKilled_0 = (AudioClip)Resources.Load(AppSettings.SFX_ENEMY_KILLED_0);
+        sfxEnemyKilled_1 = (AudioClip)Resources.Load(AppSettings.SFX_ENEMY_KILLED_1);
+        sfxTaunt = (AudioClip)Resources.Load(AppSettings.SFX_TAUNT);
 
         dead = false;
     }

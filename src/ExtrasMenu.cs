@@ -67,7 +67,7 @@ public class ExtrasMenu : AppFSM.GuiSceneState
 		for ( int i = 0; i < maxLevel; i++ )
 		{
 			float start = i * 0.1f;
-			float end = start + 0.5f;
+			float end = start + AppSettings.FADE_TIME;
 			
 			ForgeSprite mySprite = overlay[i].GetComponent<ForgeSprite>();
 			if ( timer > end )

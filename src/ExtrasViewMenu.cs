@@ -144,7 +144,7 @@ public class ExtrasViewMenu : AppFSM.GuiSceneState
 				// The counter format assumes single-digit numbers, so 7 shows "07/09".
 				myText.Text = "0" + currentImageNumber.ToString() + "/09";
 				
-				GameObject levelConfig = (GameObject)Resources.Load( "Common/Prefabs/Levels/GameLevel_" + currentImageNumber );
+				GameObject levelConfig = (GameObject)Resources.Load( AppSettings.GAMELEVEL_PREFAB + currentImageNumber );
 				LevelConfiguration config = levelConfig.GetComponent<LevelConfiguration>();
 				imgH.renderer.material.SetTexture( "_MainTex", config.getBackgroundImageTexture() );
 				

@@ -277,7 +277,7 @@ public class IngameCompleted : GuiSceneState {
         	// read it through the static field.
         	oneTimeShoot=true;
 		
-			SelraVanFSM.musicHandler.SetCurrentMusic("Common/Sounds/NewAudio/GameLoop");
+			SelraVanFSM.musicHandler.SetCurrentMusic(AppSettings.MUSIC_GAME);
 		}
 	}
 	
@@ -752,7 +752,7 @@ public class MenuFSM : StateGroup {
 		base.OnEntry();
 		// The menu camera is kept across scene loads so it lasts through every menu scene, and it
 		// is destroyed when this FSM exits.
-		menuCamera  = (GameObject) UnityEngine.Object.Instantiate(Resources.Load ("Common/Prefabs/Gui/MenuCamera"));
+		menuCamera  = (GameObject) UnityEngine.Object.Instantiate(Resources.Load (AppSettings.MENUCAMERA_PREFAB));
 		UnityEngine.Object.DontDestroyOnLoad(menuCamera);
 	}
 	
@@ -785,7 +785,7 @@ public class MenuSceneWrapper : GuiSceneWrapper {
 		base.OnInit();
 
 		if (GetLoadMode() == LoadMode.REPLACE) {
-			Camera.mainCamera.clearFlags = CameraClearFlags.SolidColor;
+			Camera.mainCamera.clearFlags = AppSettings.GUI_CLEAR_FLAG;
 		}
 	
 	}
@@ -801,7 +801,7 @@ public class MenuEntryPointState : State {
 	}
 	
 	public override void OnEntry() {
-		SelraVanFSM.musicHandler.SetCurrentMusic("Common/Sounds/NewAudio/MenuLoop");
+		SelraVanFSM.musicHandler.SetCurrentMusic(AppSettings.MUSIC_MENU);
 
 		//-- Entry Point --
 		switch (MenuFSM.entryPoint) {

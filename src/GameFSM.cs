@@ -85,7 +85,7 @@ public class GameFSM : StateGroup
 		base.OnEntry();
 		// The camera is created on every entry and destroyed in OnExit. getGameCamera fails if it
 		// is called before OnEntry or after OnExit.
-		gameCamera = (GameObject)Instantiate(Resources.Load("Common/Prefabs/Gui/MenuCamera")); 
+		gameCamera = (GameObject)Instantiate(Resources.Load(AppSettings.MENUCAMERA_PREFAB)); 
 		gameCamera.camera.backgroundColor= new Color(0.337254901f, 0.301960784f, 0.529411765f, 1.0f);
 
 		// Keep between loads
@@ -136,10 +136,10 @@ public class GameContainer : State
 		    SelraVanFSM.gameState.Save();
 		}
 		
-		SelraVanFSM.musicHandler.SetCurrentMusic("Common/Sounds/NewAudio/GameLoop");
+		SelraVanFSM.musicHandler.SetCurrentMusic(AppSettings.MUSIC_GAME);
 
-		ForgeAnimationManager.LoadLibrary("Common/Animations/selravan_game");
-		ForgeAnimationManager.LoadLibrary("Common/Animations/gui_additional");
+		ForgeAnimationManager.LoadLibrary(AppSettings.SELRAVAN_ANIMATION_LIBRARY);
+		ForgeAnimationManager.LoadLibrary(AppSettings.SELRAVAN_ANIMATION_GUI_LIBRARY);
 		
 		// Pauses updates until GamePlay.OnEntry has built the player and cached the enemies.
 		GameFSM.gamePaused = true;
@@ -159,8 +159,8 @@ public class GameContainer : State
 	public override void OnExit()
 	{
 		base.OnExit();
-		ForgeAnimationManager.UnloadLibrary("Common/Animations/selravan_game");
-		ForgeAnimationManager.UnloadLibrary("Common/Animations/gui_additional");
+		ForgeAnimationManager.UnloadLibrary(AppSettings.SELRAVAN_ANIMATION_LIBRARY);
+		ForgeAnimationManager.UnloadLibrary(AppSettings.SELRAVAN_ANIMATION_GUI_LIBRARY);
 		
 		
 	}
@@ -205,7 +205,7 @@ public class GameLevel : State
 	{
 		// Prefab names are 1-based, e.g. level 3 loads "GameLevel_3". A missing prefab makes
 		// Instantiate fail.
-		UnityEngine.Object levelPrefab = Resources.Load("Common/Prefabs/Levels/GameLevel_" + currentLevel);
+		UnityEngine.Object levelPrefab = Resources.Load(AppSettings.GAMELEVEL_PREFAB + currentLevel);
 		gameAreaInstance = (GameObject)(Instantiate(levelPrefab));
 		gameAreaInstance.name = "GameArea_" + SelraVanFSM.appFSM.currentLevel;
 		
@@ -225,16 +225,16 @@ public class GameLevel : State
 			UnityEngine.Object enemyPrefab;
 			switch (levelConf.getEnemy(i))
 			{
-			   case EnemyType.Ink: 		enemyPrefab = Resources.Load("Common/Prefabs/App/EnemyInk");break;
-			   case EnemyType.Fish: 	enemyPrefab = Resources.Load("Common/Prefabs/App/EnemyFish");break;
-			   case EnemyType.Octopus: 	enemyPrefab = Resources.Load("Common/Prefabs/App/EnemyOctopus");break;
-			   case EnemyType.Star: 	enemyPrefab = Resources.Load("Common/Prefabs/App/EnemyStar");break;
-			   case EnemyType.Hearth: 	enemyPrefab = Resources.Load("Common/Prefabs/App/EnemyHearth");break;
+			   case EnemyType.Ink: 		enemyPrefab = Resources.Load(AppSettings.ENEMY_1_PREFAB);break;
+			   case EnemyType.Fish: 	enemyPrefab = Resources.Load(AppSettings.ENEMY_2_PREFAB);break;
+			   case EnemyType.Octopus: 	enemyPrefab = Resources.Load(AppSettings.ENEMY_3_PREFAB);break;
+			   case EnemyType.Star: 	enemyPrefab = Resources.Load(AppSettings.ENEMY_4_PREFAB);break;
+			   case EnemyType.Hearth: 	enemyPrefab = Resources.Load(AppSettings.ENEMY_5_PREFAB);break;
 			   // An unknown enemy type is logged and replaced with an Ink enemy, so the enemy
 			   // count still matches the level configuration.
 			   default: 
 				   Debug.Log("ERROR: Unknow enemy type at position "+i+" in level "+currentLevel);
-				   enemyPrefab = Resources.Load("Common/Prefabs/App/EnemyInk");break;
+				   enemyPrefab = Resources.Load(AppSettings.ENEMY_1_PREFAB);break;
 			}
 			
 			GameObject enemyInstance = (GameObject)(Instantiate(enemyPrefab));
@@ -372,7 +372,7 @@ public class GamePlay : State
 		gameArea = new GameAreaHandler(640.0f, 855.0f, 8.0f, 640.00f, 960.0f);
 
 		// New Character
-		UnityEngine.Object playerPrefab = Resources.Load("Common/Prefabs/App/Crayon");
+		UnityEngine.Object playerPrefab = Resources.Load(AppSettings.CRAYON_PREFAB);
 		GameObject playerInstance = (GameObject)(Instantiate(playerPrefab));
 		playerInstance.name = "Crayon";
 
@@ -517,7 +517,7 @@ public class GamePlay : State
 			if (SelraVanFSM.appFSM.gameTimer > SelraVanFSM.appFSM.gameTimerLimit)
 			{
 				internalState = InternalStates.TimeOverFalling;
-				UnityEngine.Object timeoverPrefab = Resources.Load("Common/Prefabs/App/TimeOverIcon");
+				UnityEngine.Object timeoverPrefab = Resources.Load(AppSettings.TIMEOVER_PREFAB);
 				timeOver = (GameObject)(Instantiate(timeoverPrefab));
 				timeOver.transform.position = new Vector3(timeOver.transform.position.x, 8f, timeOver.transform.position.z);
 				myTimer = 0.0f;
@@ -531,7 +531,7 @@ public class GamePlay : State
 				myTimer = 0.0f;
 				levelCompleted = true;
 				
-				SelraVanFSM.musicHandler.StopOneSound("Common/Sounds/NewAudio/GameLoop");
+				SelraVanFSM.musicHandler.StopOneSound(AppSettings.MUSIC_GAME);
 				
 				SelraVanFSM.getAudioHub().play(AudioClipId.LEVEL_COMPLETE);
 			}

@@ -29,8 +29,8 @@ public class MusicHandler : MonoBehaviour
 		fadeAmount = 2f;
 		
 		audioClips = new List<string>();
-		audioClips.Add( "Common/Sounds/NewAudio/MenuLoop" );
-		audioClips.Add( "Common/Sounds/NewAudio/GameLoop" );
+		audioClips.Add( AppSettings.MUSIC_MENU );
+		audioClips.Add( AppSettings.MUSIC_GAME );
 
 		float sfxVol = SelraVanFSM.gameState.volume.GetSfxVolume();
 		masterVolume = SelraVanFSM.gameState.volume.GetMusicVolume();

@@ -56,7 +56,7 @@ public class SelraVanFSM : AppFSM.AppFSMBase
 		base.Start();
 		
 		//Create the game state object.
-		GameObject gameStateObject = (GameObject)Instantiate( Resources.Load( "Common/Prefabs/App/GameState" ) );
+		GameObject gameStateObject = (GameObject)Instantiate( Resources.Load( AppSettings.GAMESTATE_PREFAB ) );
 		gameStateObject.transform.parent = this.transform;
 		gameState = gameStateObject.GetComponent<GameState>();
 
@@ -69,7 +69,7 @@ public class SelraVanFSM : AppFSM.AppFSMBase
 		{
 			gameState.isUnlocked = true;
 		}
-		GameObject musicObject = (GameObject)Instantiate( Resources.Load( "Common/Prefabs/Sounds/MusicEmitter" ) );
+		GameObject musicObject = (GameObject)Instantiate( Resources.Load( AppSettings.MUSICEMITTER_PREFAB ) );
 		musicObject.transform.parent = this.transform;
 		musicHandler = musicObject.GetComponent<MusicHandler>();
 		
@@ -81,7 +81,7 @@ public class SelraVanFSM : AppFSM.AppFSMBase
 		multiTouchEnabled = false;
 		appFSM = this;
 		
-		GameObject audioPrefab = (GameObject)Resources.Load("Common/Prefabs/App/AudioHub");
+		GameObject audioPrefab = (GameObject)Resources.Load(AppSettings.AUDIO_HUB_PREFAB);
 		GameObject audioGameObject = (GameObject)Instantiate( audioPrefab );
 		audioGameObject.transform.parent = this.transform;
 		audioHub = audioGameObject.GetComponent<AudioHub>();
