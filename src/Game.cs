@@ -865,7 +865,7 @@ public class MainMenu : GuiSceneState {
 	private Transition tPlayFirstGame;
 	private Transition tOptions;
 	private Transition tExtras;
-	private Transition tLoading;
+	private Transition tMenuUnlock;
 	private Transition tAfterUnlock;
 	
 	private StateGroup tPlayParent;
@@ -880,7 +880,7 @@ public class MainMenu : GuiSceneState {
 		tPlay = new Transition("MenuFSM", "GameFSM", TransitionType.TAILCALL);
 		tOptions = new Transition(name, "OptionsMenu", TransitionType.TAILCALL);
 		tExtras = new Transition(name, "ExtrasViewMenu", TransitionType.TAILCALL);
-		tLoading = new Transition(name, "MenuUnlock", TransitionType.TAILCALL);
+		tMenuUnlock = new Transition(name, "MenuUnlock", TransitionType.TAILCALL);
 		tAfterUnlock = new Transition(name, "AfterUnlock", TransitionType.TAILCALL);
 		
 		
@@ -922,7 +922,7 @@ public class MainMenu : GuiSceneState {
 			button.releasedAction = new ForgeFsmTransitionAction(parent, tAfterUnlock);
 		}
 		else {
-			button.releasedAction = new ForgeFsmTransitionAction(parent, tLoading);
+			button.releasedAction = new ForgeFsmTransitionAction(parent, tMenuUnlock);
 		}
 		sceneWrapper.AddGuiElement(button);
 		
