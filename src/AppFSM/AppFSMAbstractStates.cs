@@ -138,7 +138,7 @@ namespace AppFSM
             foreach (State state in statesStack)
             {
                 // Children are processed before this group's own queue, so the transitions they
-                // post to their parents land in the next round.
+                // post to their parents meanwhile run later in this same round.
                 if (state is StateGroup)
                 {
                     ((StateGroup)state).DoTransitions();

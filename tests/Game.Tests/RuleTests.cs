@@ -4,7 +4,7 @@ using AppFSM;
 using UnityEngine;
 using Xunit;
 
-// The rules that the jobs rest on: the state stack, swipe recognition, the board, the music fade.
+// The rules that the game rests on: the state stack, swipe recognition, the board, the music fade.
 public class RuleTests
 {
     private class Probe : State

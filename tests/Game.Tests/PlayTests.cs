@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One short test a job, through the game as it joins itself.
-public class JobTests
+// What a player can do, each tried through the whole game from its start.
+public class PlayTests
 {
     [Fact]
     public void StartBootsIntoTheSplashWithMenuMusicAndATapLeadsToTheMainMenu()
